@@ -28,6 +28,15 @@ namespace MineNor
         public static readonly string g_StrPC_App_Version = "1.0.0.33";
 
         /// <summary>
+        /// Sign of the side signal for each channel in COM_SetCvtMSSample (left = M + S, right = M - S).
+        /// </summary>
+        public static class LRCH
+        {
+            public const int RCH = 1;
+            public const int LCH = -1;
+        }
+
+        /// <summary>
         /// Side Level 係数テーブル
         /// </summary>
         private static readonly float[] s_flSideLevelCoe = { 0f, 0.003981072f, 0.004970826f, 0.006206648f, 0.007749715f, 0.009676411f, 0.012082112f, 0.015085907f, 0.01883649f, 0.023519525f,

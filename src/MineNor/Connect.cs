@@ -845,6 +845,56 @@ namespace MineNor
 			}
 		}
 		#endregion
+
+		#region SDカードリーダー開始・フォーマット・ファクトリーリセット要求
+		public static void CON_RequestCardReader ()
+		{
+			CON_RequestEditorFunction (s_StrPopup_Message_Card_Reader, E_RUNNING_FUNC.START_CARD_READER, E_RECORDER_EDITOR_MESSAGE_TYPE.START_SD_CARD_READER);
+		}
+
+		public static void CON_RequestCardFormat ()
+		{
+			CON_RequestEditorFunction (s_StrPopup_Message_Card_Format, E_RUNNING_FUNC.CARD_FORMAT, E_RECORDER_EDITOR_MESSAGE_TYPE.SD_CARD_FORMAT_REQUEST);
+		}
+
+		public static void CON_RequestFactoryReset ()
+		{
+			CON_RequestEditorFunction (s_StrPopup_Message_Factory_Reset, E_RUNNING_FUNC.FACTORY_RESET, E_RECORDER_EDITOR_MESSAGE_TYPE.FACTORY_RESET_REQUEST);
+		}
+
+		/// <summary>
+		/// Asks with the popup string and, on Yes, marks the function busy, disables the combo boxes
+		/// and sends the request. The recorder's reply clears the busy bit.
+		/// </summary>
+		private static void CON_RequestEditorFunction (string popup_message, E_RUNNING_FUNC running_func, E_RECORDER_EDITOR_MESSAGE_TYPE message_type)
+		{
+			if (DialogResult.Yes != MessageBox.Show(popup_message, Common.g_StrPC_App_Name, MessageBoxButtons.YesNo, MessageBoxIcon.Warning)) {
+				return;
+			}
+			if (CON_Check_MidiOut()) {
+				g_uiRunning_Func |= 1u << ((int)running_func);
+				CON_AllComboBoxEnable (false);
+
+				Task.Run(() => {
+					byte[] RequestFunction = new byte[] {//      F0		: Status Byte
+																    0xF0,
+																	//      52		: Device ID :ZOOM
+																	0x52,
+																	//      00		: Midi CH
+																	0x00,
+																	//      00		: Function ID
+																	(byte)E_FUNCTION_TYPE.RESPONDENCE,
+																	//      67		: Sub Function ID
+																	(byte)E_FUNCTION_TYPE.RECORDER_EDITOR_MESSAGE,
+																	//      XX		: Data
+																	(byte)message_type,
+																	//      F7		: EOX Byte
+																	0xF7};
+					g_ODOutDevice.Send(new SysExMessage(RequestFunction));
+				});
+			}
+		}
+		#endregion
 		#endregion
 
 		#region M3からの動作応答を受信
@@ -986,15 +1036,14 @@ namespace MineNor
 		#region バージョン文字列を取得
 		/// <summary>
 		/// Bytes 6-9 are four ASCII digits. For example, "0120" becomes "01.20" and then "1.20".
-		/// The extra trailing zero byte is passed to GetString too, so it stays in the string as a
-		/// NUL character.
+		/// Only the four digits are decoded, so the trailing zero byte stays out of the string.
 		/// </summary>
 		static void CON_VersionReceived (byte[] data)
 		{
 		    byte[] ver = new byte[s_iVER_DATA_SIZE + 1];
 		    Array.Copy (data, 6, ver, 0, s_iVER_DATA_SIZE);
 		    ver [s_iVER_DATA_SIZE] = 0x00;
-		    string version_string = Encoding.UTF8.GetString(ver); // バージョン文字列(4桁)
+		    string version_string = Encoding.UTF8.GetString(ver, 0, s_iVER_DATA_SIZE); // バージョン文字列(4桁)
 
 			// Assumes at least 3 characters were decoded, or Insert throws.
 			version_string = version_string.Insert(2, "."); // ３文字目にドット

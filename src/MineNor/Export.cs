@@ -166,9 +166,11 @@ namespace MineNor
                 writer.Dispose();
                 reader.Dispose();
 
-                // This line is reached after a read or write break as well, so those codes are
-                // replaced by EXT_OK.
-                iExpRet = EXT_OK;
+                // A read or write break has already set its failure code, which is kept.
+                if (EXT_PROC_FAIL == iExpRet)
+                {
+                    iExpRet = EXT_OK;
+                }
             }
             catch (IOException IOEx)
             {
@@ -217,9 +219,9 @@ namespace MineNor
                     // replaced below.
                     iReadOffset += 64 + 10 + 180;
 
-                    // The text is fixed apart from the bit depth. It always says 48000 Hz and
-                    // MSRAW=OFF, because the mid-side decode has already been applied.
-                    chunkInfo.CodingHistory = "A=PCM,F=48000,W=" + s_iSelBit + ",M=stereo,T=M3;VERSION=1.00;MSRAW=OFF;";
+                    // The text carries the source's sample rate and the output bit depth. It
+                    // always says MSRAW=OFF, because the mid-side decode has already been applied.
+                    chunkInfo.CodingHistory = "A=PCM,F=" + reader.WaveFormat.SampleRate + ",W=" + s_iSelBit + ",M=stereo,T=M3;VERSION=1.00;MSRAW=OFF;";
                     break;
                 }
             }

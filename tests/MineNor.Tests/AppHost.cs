@@ -1,0 +1,121 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using MineNor;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MineNor.Tests
+{
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppCollection.Closer>
+    {
+        public class Closer : IDisposable
+        {
+            public void Dispose()
+            {
+                AppHost.Close();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Starts the program once through Program.Main on its own UI thread; every test works on that
+    /// one window, as the statics of the program expect.
+    /// </summary>
+    static class AppHost
+    {
+        private static readonly object s_Lock = new object();
+        private static Thread s_ThUi;
+
+        /// <summary>
+        /// Closes the window as the user would, so that Program.Main returns and the test host can
+        /// end.
+        /// </summary>
+        public static void Close()
+        {
+            if (null != s_ThUi)
+            {
+                Ui(() => Form.Close());
+                s_ThUi.Join(10000);
+            }
+        }
+
+        public static Form1 Form
+        {
+            get
+            {
+                lock (s_Lock)
+                {
+                    if (null == Form1.g_Fo1Form1)
+                    {
+                        Thread ui = new Thread(() => typeof(Form1).Assembly.GetType("MineNor.Program")
+                            .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null));
+                        ui.SetApartmentState(ApartmentState.STA);
+                        ui.IsBackground = true;
+                        ui.Start();
+                        WaitUntil(() => null != Form1.g_Fo1Form1 && Form1.g_Fo1Form1.IsHandleCreated && Form1.g_Fo1Form1.Visible, "the main window");
+                        // Load runs in one go on the UI thread: once it has filled the combo boxes it is done.
+                        WaitUntil(() => (bool)Form1.g_Fo1Form1.Invoke(new Func<bool>(() => 0 < Form1.g_Fo1Form1.m3AppCombobox2.Items.Count)), "Load");
+                        s_ThUi = ui;
+                    }
+                    return Form1.g_Fo1Form1;
+                }
+            }
+        }
+
+        public static T Ui<T>(Func<T> func)
+        {
+            return (T)Form.Invoke(func);
+        }
+
+        public static void Ui(Action action)
+        {
+            Form.Invoke(action);
+        }
+
+        /// <summary>
+        /// Calls one of Form1's event handlers on the UI thread, as the control's event would.
+        /// </summary>
+        public static void Raise(string handler, object sender, EventArgs e)
+        {
+            MethodInfo method = typeof(Form1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic);
+            Ui(() => method.Invoke(Form, new object[] { sender, e }));
+        }
+
+        public static void WaitUntil(Func<bool> condition, string what, int timeoutMs = 15000)
+        {
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(stopwatch.ElapsedMilliseconds < timeoutMs, "timed out waiting for " + what);
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Waits for a message box to open, answers it with the button whose text is given, and
+        /// returns the message it showed.
+        /// </summary>
+        public static string Answer(string button)
+        {
+            string message = null;
+            WaitUntil(() => Ui(() =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
+                if (null == box)
+                {
+                    return false;
+                }
+                message = string.Join("\n", box.Controls.Cast<Control>().Select(c => c.Text));
+                box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+                return true;
+            }), "a message box");
+            return message;
+        }
+    }
+}
