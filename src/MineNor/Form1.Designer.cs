@@ -103,6 +103,7 @@ namespace MineNor
             this.tier_up.Name = "tier_up";
             this.tier_up.Size = new System.Drawing.Size(30, 26);
             this.tier_up.Image = global::MineNor.Properties.Resources.tier_up;
+            this.tier_up.Click += new System.EventHandler(this.tier_up_Click);
             // 
             // textBox1
             // 
@@ -117,6 +118,7 @@ namespace MineNor
             this.browse.Name = "browse";
             this.browse.Size = new System.Drawing.Size(30, 26);
             this.browse.Image = global::MineNor.Properties.Resources.browse;
+            this.browse.Click += new System.EventHandler(this.browse_Click);
             // 
             // listView1
             // 

@@ -79,12 +79,14 @@ namespace MineNor.Tests
         }
 
         /// <summary>
-        /// Calls one of Form1's event handlers on the UI thread, as the control's event would.
+        /// Raises a control's event through its protected On... method, as the control itself does
+        /// on a click or a key, so that the handler the form wired to it runs on the UI thread.
         /// </summary>
-        public static void Raise(string handler, object sender, EventArgs e)
+        public static void Raise(Control control, string onEvent, EventArgs e)
         {
-            MethodInfo method = typeof(Form1).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic);
-            Ui(() => method.Invoke(Form, new object[] { sender, e }));
+            MethodInfo method = control.GetType().GetMethod(onEvent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public,
+                                                            null, new[] { e.GetType() }, null);
+            Ui(() => method.Invoke(control, new object[] { e }));
         }
 
         public static void WaitUntil(Func<bool> condition, string what, int timeoutMs = 15000)
@@ -98,7 +100,7 @@ namespace MineNor.Tests
         }
 
         /// <summary>
-        /// Waits for a message box to open, answers it with the button whose text is given, and
+        /// Waits for a dialog over the main window, answers it with the button whose text is given, and
         /// returns the message it showed.
         /// </summary>
         public static string Answer(string button)
@@ -106,7 +108,7 @@ namespace MineNor.Tests
             string message = null;
             WaitUntil(() => Ui(() =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form);
                 if (null == box)
                 {
                     return false;
@@ -114,7 +116,7 @@ namespace MineNor.Tests
                 message = string.Join("\n", box.Controls.Cast<Control>().Select(c => c.Text));
                 box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
                 return true;
-            }), "a message box");
+            }), "a dialog");
             return message;
         }
     }
