@@ -10,6 +10,7 @@ namespace NAudio.Wave
     public class WaveOut : IDisposable
     {
         private const int s_iTickMilliSeconds = 10;
+        private const int s_iNumberOfBuffers = 2;
 
         private static readonly object s_ObjCaptureLock = new object();
         private static WaveFileWriter s_WFWCapture;
@@ -62,7 +63,7 @@ namespace NAudio.Wave
         }
 
         /// <summary>
-        /// Bytes handed to the output since the last Stop.
+        /// Bytes played since the last Stop.
         /// </summary>
         public long GetPosition()
         {
@@ -70,33 +71,33 @@ namespace NAudio.Wave
         }
 
         /// <summary>
-        /// Takes from the provider the bytes that the elapsed time is due, until paused or stopped.
+        /// Plays at the real-time rate: as a sound card with two buffers of half the latency each, it
+        /// takes a buffer's worth from the provider whenever one of the two has been played.
         /// </summary>
         private void WO_Run(int iRun)
         {
             WaveFormat waveFormat = m_IWPProvider.WaveFormat;
+            int iBufferBytes = waveFormat.AverageBytesPerSecond * DesiredLatency / s_iNumberOfBuffers / 1000;
+            iBufferBytes -= iBufferBytes % waveFormat.BlockAlign;
+            long lStart = Interlocked.Read(ref m_lPosition);
+            long lQueued = 0;
             Stopwatch stopwatch = Stopwatch.StartNew();
-            long lHanded = 0;
 
             while (iRun == Volatile.Read(ref m_iRun))
             {
-                long lDue = (long)(stopwatch.Elapsed.TotalSeconds * waveFormat.AverageBytesPerSecond);
-                lDue -= lDue % waveFormat.BlockAlign;
-                if (lDue > lHanded)
+                long lPlayed = (long)(stopwatch.Elapsed.TotalSeconds * waveFormat.AverageBytesPerSecond);
+                lPlayed = Math.Min(lPlayed - (lPlayed % waveFormat.BlockAlign), lQueued);
+                Interlocked.Exchange(ref m_lPosition, lStart + lPlayed);
+                while (lQueued < lPlayed + (s_iNumberOfBuffers * iBufferBytes))
                 {
-                    byte[] byBuffer = new byte[lDue - lHanded];
+                    byte[] byBuffer = new byte[iBufferBytes];
                     int iRead = m_IWPProvider.Read(byBuffer, 0, byBuffer.Length);
-                    if (iRun != Volatile.Read(ref m_iRun))
-                    {
-                        break;
-                    }
                     if (0 == iRead)
                     {
                         PlaybackState = PlaybackState.Stopped;
-                        break;
+                        return;
                     }
-                    lHanded = lDue;
-                    Interlocked.Add(ref m_lPosition, iRead);
+                    lQueued += iRead;
                     WO_Capture(waveFormat, byBuffer, iRead);
                 }
                 Thread.Sleep(s_iTickMilliSeconds);

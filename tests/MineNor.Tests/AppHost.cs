@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using MineNor;
 using Xunit;
 
@@ -30,7 +31,9 @@ namespace MineNor.Tests
     static class AppHost
     {
         private static readonly object s_Lock = new object();
+        private static readonly string s_StSubKey = @"SOFTWARE\ZOOM\" + Common.g_StrPC_App_Name;
         private static Thread s_ThUi;
+        private static object s_ObjUsersFolder;
 
         /// <summary>
         /// Closes the window as the user would, so that Program.Main returns and the test host can
@@ -42,6 +45,18 @@ namespace MineNor.Tests
             {
                 Ui(() => Form.Close());
                 s_ThUi.Join(10000);
+                // Closing saved the tests' last folder: give the user's own back.
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(s_StSubKey))
+                {
+                    if (null == s_ObjUsersFolder)
+                    {
+                        key.DeleteValue("LastOpenDirectory", false);
+                    }
+                    else
+                    {
+                        key.SetValue("LastOpenDirectory", s_ObjUsersFolder);
+                    }
+                }
             }
         }
 
@@ -53,6 +68,10 @@ namespace MineNor.Tests
                 {
                     if (null == Form1.g_Fo1Form1)
                     {
+                        using (RegistryKey key = Registry.CurrentUser.OpenSubKey(s_StSubKey))
+                        {
+                            s_ObjUsersFolder = key?.GetValue("LastOpenDirectory");
+                        }
                         Thread ui = new Thread(() => typeof(Form1).Assembly.GetType("MineNor.Program")
                             .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null));
                         ui.SetApartmentState(ApartmentState.STA);
@@ -113,7 +132,10 @@ namespace MineNor.Tests
                 {
                     return false;
                 }
-                message = string.Join("\n", box.Controls.Cast<Control>().Select(c => c.Text));
+                // A message box may draw its text itself rather than hold it in a control.
+                message = string.Join("\n", box.Controls.Cast<Control>().Select(c => c.Text).Concat(
+                    box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                       .Where(f => typeof(string) == f.FieldType).Select(f => (string)f.GetValue(box))));
                 box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
                 return true;
             }), "a dialog");

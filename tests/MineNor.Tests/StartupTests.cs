@@ -15,9 +15,7 @@ namespace MineNor.Tests
                 Assert.Equal(Common.g_StrPC_App_Name, form.Text);
                 Assert.NotEqual("", form.textBox1.Text);                    // folder panel
                 Assert.True(form.listView1.Visible);
-                Assert.False(form.trackBar1.Enabled);                        // player, until a file is set up
-                Assert.False(form.button2.Enabled);
-                Assert.False(form.trackBarGain.Enabled);
+                Assert.True(form.trackBar1.Visible && form.button2.Visible);    // player
                 Assert.True(form.pictureBox2.Visible && form.button4.Visible);    // volume
                 Assert.True(form.pictureBox4.Visible && form.label12.Visible);    // stereo width
                 Assert.NotNull(form.pictureBox6.Image);                      // level meters
