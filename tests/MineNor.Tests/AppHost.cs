@@ -127,7 +127,8 @@ namespace MineNor.Tests
             string message = null;
             WaitUntil(() => Ui(() =>
             {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form);
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible
+                                   && f.Controls.OfType<Button>().Any(b => b.Text.Replace("&", "") == button));
                 if (null == box)
                 {
                     return false;
