@@ -420,7 +420,6 @@ namespace MineNor
             // 
             // timerFolderCheck
             // 
-            this.timerFolderCheck.Enabled = true;
             this.timerFolderCheck.Interval = 1000;
             this.timerFolderCheck.Tick += new System.EventHandler(this.timerFolderCheck_Tick);
             // 
