@@ -25,7 +25,7 @@ namespace MineNor
 
         public static void LVM_LevelMeterOff(PictureBox s_PBpictureBox)
         {
-            s_PBpictureBox.BeginInvoke(new Action(() => LVM_Draw(s_PBpictureBox, 0.0)));
+            LVM_LevelMeterPaint(s_PBpictureBox, double.NegativeInfinity);
         }
 
         private static void LVM_Draw(PictureBox s_PBpictureBox, double s_dRate)

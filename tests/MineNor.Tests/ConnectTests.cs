@@ -9,12 +9,22 @@ namespace MineNor.Tests
     [Collection("App")]
     public class ConnectTests
     {
-        public static void Replug(Form1 form)
+        private static void Unplug(Form1 form)
         {
             RecorderStandIn.REC_Unplug();
             AppHost.WaitUntil(() => AppHost.Ui(() => "Disconnected" == form.label31.Text), "the window to show Disconnected");
+        }
+
+        private static void PlugIn(Form1 form)
+        {
             RecorderStandIn.REC_PlugIn();
             AppHost.WaitUntil(() => AppHost.Ui(() => "Connected" == form.label31.Text && 0 == Connect.g_uiRunning_Func && form.m3AppCombobox1.Enabled), "the connection");
+        }
+
+        public static void Replug(Form1 form)
+        {
+            Unplug(form);
+            PlugIn(form);
         }
 
         private static void Choose(Form1 form, ComboBox combo, int index)
@@ -36,8 +46,7 @@ namespace MineNor.Tests
         {
             Form1 form = AppHost.Form;
             RecorderStandIn.g_ullUsedBytes = 9UL << 29;
-            RecorderStandIn.REC_Unplug();
-            AppHost.WaitUntil(() => AppHost.Ui(() => "Disconnected" == form.label31.Text), "the window to show Disconnected");
+            Unplug(form);
             AppHost.Ui(() =>
             {
                 Assert.Equal("", form.label36.Text);
@@ -47,8 +56,7 @@ namespace MineNor.Tests
                 Assert.Equal(-1, form.m3AppCombobox1.SelectedIndex);
             });
 
-            RecorderStandIn.REC_PlugIn();
-            AppHost.WaitUntil(() => AppHost.Ui(() => "Connected" == form.label31.Text && 0 == Connect.g_uiRunning_Func && form.m3AppCombobox1.Enabled), "the connection");
+            PlugIn(form);
             AppHost.Ui(() =>
             {
                 Assert.Equal("Ver.1.20", form.label36.Text);
