@@ -7,7 +7,7 @@ namespace Sanford.Multimedia.Midi
 {
     public static class RecorderStandIn
     {
-        public const string g_StrPortName = "ZOOM M3";
+        public static readonly string g_StrPortName = MineNor.Connect.s_StrDevice_Name;
         public const ulong g_ullCardSize = 32UL << 30;
         private const string s_StrVersion = "0120";
         private const int s_iBytesPerSecond = 48000 * 4 * 2;     // 48 kHz, 32-bit float, stereo

@@ -241,7 +241,7 @@ namespace MineNor
 		#endregion
 
 		#region 接続関係のエラーメッセージ
-		private static readonly string s_StrDevice_Name 
+		internal static readonly string s_StrDevice_Name 
 			= "ZOOM M3";
 		private static readonly string s_StrDevice_Name_Audio 
 			= "ZOOM M3 Driver";
@@ -878,7 +878,7 @@ namespace MineNor
 				Task.Run(() => {
 					byte[] RequestFunction = new byte[] {//      F0		: Status Byte
 																    0xF0,
-																	//      52		: Device ID :ZOOM
+																	//      52		: Device ID
 																	0x52,
 																	//      00		: Midi CH
 																	0x00,

@@ -24,7 +24,7 @@ namespace MineNor
         /// <summary>
         /// A file is accepted only when the bext Originator field contains this text.
         /// </summary>
-        private const string s_StCheckOriginatorStr         = "ZOOM M3";
+        internal const string s_StCheckOriginatorStr         = "ZOOM M3";
         /// <summary>
         /// When this appears in the coding history, the recording is stored as mid-side and is
         /// decoded on playback and export.
@@ -293,7 +293,7 @@ namespace MineNor
             s_LVlistView1.Items.Add(LVI);
         }
 
-        private static readonly string  s_StSubKey = string.Concat(@"SOFTWARE\ZOOM\", Common.g_StrPC_App_Name);
+        internal static readonly string  s_StSubKey = string.Concat(@"SOFTWARE\ZOOM\", Common.g_StrPC_App_Name);
         private static readonly string  s_StKey = "LastOpenDirectory";
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace MineNor.Tests
     static class AppHost
     {
         private static readonly object s_Lock = new object();
-        private static readonly string s_StSubKey = @"SOFTWARE\ZOOM\" + Common.g_StrPC_App_Name;
+        private static readonly string s_StSubKey = FileBrowser.s_StSubKey;
         private static Thread s_ThUi;
         private static object s_ObjUsersFolder;
 

@@ -82,7 +82,7 @@ namespace MineNor.Tests
             string folder = TestWav.Folder();
             string source = Path.Combine(folder, "take.wav");
             string target = Path.Combine(folder, "out.wav");
-            TestWav.Write(source, 30000, 32, true, "ZOOM M3", 44100);
+            TestWav.Write(source, 30000, 32, true, FileBrowser.s_StCheckOriginatorStr, 44100);
             Choose(form, source);
             AppHost.Ui(() => StereoWidth.g_iAngle = 120);
 
@@ -110,11 +110,12 @@ namespace MineNor.Tests
 
                 byte[] bext = output.GetChunkData(output.ExtraChunks.Single(chunk => "bext" == chunk.IdentifierAsString));
                 Assert.Equal("test take", ByteArrayExtensions.DecodeAsString(bext, 0, 256, Encoding.ASCII));
-                Assert.Equal("ZOOM M3", ByteArrayExtensions.DecodeAsString(bext, 256, 32, Encoding.ASCII));
+                Assert.Equal(FileBrowser.s_StCheckOriginatorStr, ByteArrayExtensions.DecodeAsString(bext, 256, 32, Encoding.ASCII));
                 Assert.Equal("REF0001", ByteArrayExtensions.DecodeAsString(bext, 288, 32, Encoding.ASCII));
                 Assert.Equal("UMID0001", ByteArrayExtensions.DecodeAsString(bext, 348, 64, Encoding.ASCII));
-                Assert.StartsWith("A=PCM,F=44100,W=24,M=stereo,T=M3;VERSION=1.00;MSRAW=OFF;",
-                                  ByteArrayExtensions.DecodeAsString(bext, 602, bext.Length - 602, Encoding.ASCII));
+                string history = ByteArrayExtensions.DecodeAsString(bext, 602, bext.Length - 602, Encoding.ASCII);
+                Assert.StartsWith("A=PCM,F=44100,W=24,", history);
+                Assert.Contains("MSRAW=OFF;", history);
             }
             AppHost.Ui(() => StereoWidth.g_iAngle = 0);
         }

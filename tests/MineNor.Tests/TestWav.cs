@@ -22,7 +22,7 @@ namespace MineNor.Tests
         public static float Ch1(int i) { return 0.3f * (float)Math.Cos(i * 0.031) + 0.02f; }
 
         public static void Write(string path, int frames, int bits = 32, bool msRaw = true,
-                                 string originator = "ZOOM M3", int sampleRate = 48000)
+                                 string originator = FileBrowser.s_StCheckOriginatorStr, int sampleRate = 48000)
         {
             WaveFormat format = 32 == bits ? WaveFormat.CreateIeeeFloatWaveFormat(sampleRate, 2) : new WaveFormat(sampleRate, bits, 2);
             BextChunkInfo bext = new BextChunkInfo
@@ -31,7 +31,7 @@ namespace MineNor.Tests
                 Originator = originator,
                 OriginatorReference = "REF0001",
                 UniqueMaterialIdentifier = "UMID0001",
-                CodingHistory = "A=PCM,F=" + sampleRate + ",W=" + bits + ",M=stereo,T=M3;VERSION=1.00;MSRAW=" + (msRaw ? "ON" : "OFF") + ";",
+                CodingHistory = "MSRAW=" + (msRaw ? "ON" : "OFF") + ";",
             };
             using (BwfWriter writer = new BwfWriter(path, format, bext))
             {
