@@ -58,6 +58,7 @@ namespace MineNor
         {
 
             FileBrowser.g_WFRReader.Position = 0;       //ファイル読み込み先頭
+            s_lSeekBarPosition = 0;
             s_Fo1Form1.label2.Text = "00:00:00";
             s_Fo1Form1.label3.Text = FileBrowser.g_WFRReader.TotalTime.ToString(@"hh\:mm\:ss");
             s_Fo1Form1.trackBar1.Enabled = true;

@@ -53,11 +53,19 @@ namespace MineNor.Tests
             string folder = TestWav.Folder();
             string path = Path.Combine(folder, "take.wav");
             string capture = Path.Combine(folder, "capture.wav");
+            string longer = Path.Combine(folder, "longer.wav");
             TestWav.Write(path, 72000, 24);
-            Environment.SetEnvironmentVariable("WAVEOUT_CAPTURE", capture);
+            TestWav.Write(longer, 120000);
             AppHost.Ui(() => { StereoWidth.g_iAngle = 120; Gain.g_iGain = 0; Volume.g_flVol = 1; });
 
+            // A longer take played past this one's end, then paused: its control task still runs, so
+            // the double-click cancels it as during playback, and only this take is captured.
+            Open(form, longer);
+            AppHost.WaitUntil(() => AppHost.Ui(() => "00:00:02" == form.label2.Text), "the longer take to pass this one's end");
+            AppHost.Ui(form.button2.PerformClick);
+            Environment.SetEnvironmentVariable("WAVEOUT_CAPTURE", capture);
             Open(form, path);
+            AppHost.WaitUntil(() => AppHost.Ui(() => "take.wav" == form.label4.Text), "the shorter take to open");
             AppHost.WaitUntil(() => AppHost.Ui(() => 0 < form.trackBar1.Value && "00:00:00" != form.label2.Text
                                                  && Color.FromArgb(0x3c, 0xc8, 0x4b) == ((Bitmap)form.pictureBox6.Image).GetPixel(1, 5)), "the bar, the time and the meter to move");
             AppHost.Ui(() =>
