@@ -78,8 +78,9 @@ namespace MineNor.Tests
                         ui.IsBackground = true;
                         ui.Start();
                         WaitUntil(() => null != Form1.g_Fo1Form1 && Form1.g_Fo1Form1.IsHandleCreated && Form1.g_Fo1Form1.Visible, "the main window");
-                        // Load runs in one go on the UI thread: once it has filled the combo boxes it is done.
-                        WaitUntil(() => (bool)Form1.g_Fo1Form1.Invoke(new Func<bool>(() => 0 < Form1.g_Fo1Form1.m3AppCombobox2.Items.Count)), "Load");
+                        // Until the message loop runs, Mono's Invoke calls on the caller's thread, beside Load:
+                        // once a call reaches the UI thread, Load has returned.
+                        WaitUntil(() => ui == (Thread)Form1.g_Fo1Form1.Invoke(new Func<Thread>(() => Thread.CurrentThread)), "Load");
                         s_ThUi = ui;
                     }
                     return Form1.g_Fo1Form1;
