@@ -125,7 +125,7 @@ namespace MineNor
             //
             // サンプル数に対応してゲインを作成する。
             //
-            for (int s_iIndex = 0; s_iIndex < (s_flSamplesL.Length / 2); s_iIndex++)
+            for (int s_iIndex = 0; s_iIndex < ((s_flSamplesL.Length + 1) / 2); s_iIndex++)
             {
                 // Ramps from the previous gain to the new gain over the first half of the block.
                 // The second half holds the new gain. For example, with length 1024, index 256
@@ -136,7 +136,7 @@ namespace MineNor
             //
             // サンプル数に対応して出力speakerボリュームを作成する。
             //
-            for (int s_iIndex = 0; s_iIndex < (s_flSamplesL.Length / 2); s_iIndex++)
+            for (int s_iIndex = 0; s_iIndex < ((s_flSamplesL.Length + 1) / 2); s_iIndex++)
             {
                 // Same half-block ramp as the gain, applied to output volume.
                 s_dOuts[s_iIndex] = param.g_prevOutputVolume + (s_iIndex * (param.g_curOutputVolume - param.g_prevOutputVolume) / (s_flSamplesL.Length / 2)); ;
@@ -440,6 +440,7 @@ namespace MineNor
                 ia);
 
             b_graphics.Dispose();
+            ia.Dispose();
             // The input bitmap is disposed here. Callers must use the returned bitmap and not
             // touch the one they passed in.
             s_BmImage.Dispose();

@@ -419,6 +419,8 @@ namespace MineNor
 				try {
 					g_IDInDevice.StartRecording();
 				} catch (Exception e) {
+					g_IDInDevice.Close();
+					g_ODOutDevice.Close();
 					MessageBox.Show(e.Message, s_StrError_Message_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					g_enumConnected = E_CONNECT_STATE.NOT_CONNECTED;
 					return false;
@@ -447,6 +449,7 @@ namespace MineNor
 				// every parameter reply in CON_RequestAllParameter has arrived.
 				return true;
 			} catch (Exception err) {
+				g_ODOutDevice.Close();
 				MessageBox.Show(err.Message, s_StrError_Message_No_Input_Device, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				g_enumConnected = E_CONNECT_STATE.NOT_CONNECTED;
 				return false;

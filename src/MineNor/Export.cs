@@ -16,7 +16,7 @@ namespace MineNor
         public static int       EXT_OK              =  0,
                                 EXT_OPEN_FAIL       = -1,
                                 EXT_WRITE_FAIL      = -2,
-                                EXT_READ_FAIL       = -2,
+                                EXT_READ_FAIL       = -3,
                                 EXT_PROC_FAIL       = -10,
                                 EXT_EXCEPTION       = -20;
 
@@ -78,7 +78,7 @@ namespace MineNor
                 catch (IOException IOEx)
                 {
                     Console.WriteLine(string.Format("File read exception : {0}" , IOEx));
-                    reader.Dispose();
+                    reader?.Dispose();
                     return EXT_READ_FAIL;
                 }
 
@@ -180,6 +180,8 @@ namespace MineNor
             catch (Exception ex)
             {
                 Console.WriteLine(string.Format("Anything exception : {0}", ex));
+                writer?.Dispose();
+                reader?.Dispose();
                 iExpRet = EXT_EXCEPTION;
             }
             return iExpRet;

@@ -181,6 +181,7 @@ namespace MineNor
                     break;
                 }
             }
+            reader.Dispose();
             return bOriginator;
         }
 
@@ -312,6 +313,7 @@ namespace MineNor
             }
             else
             {
+                targetKey?.Dispose();
                 g_StDirecotryPath = @Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             }
             FB_ChangeFileList(s_Fo1Form1, g_StDirecotryPath);

@@ -124,8 +124,9 @@ namespace MineNor
             s_byBuffer = new byte[(s_iBufferMilliSeconds * FileBrowser.g_WFRReader.BlockAlign * FileBrowser.g_WFRReader.WaveFormat.SampleRate) / 1000];
 
             // This second reader lets the meters read around the playback point without moving the
-            // main reader, which the buffering task owns. PLAY_ControlSeekBar disposes it once
-            // PLAY_Play has opened a new one.
+            // main reader, which the buffering task owns. The previous play's reader is disposed
+            // first.
+            s_WFRdBReader?.Dispose();
             s_WFRdBReader = new WaveFileReader(FileBrowser.g_StPlayFilePath);       //dB計算のため再度別の内容で開いておく
 
             //BufferedWaveProviderインスタンス化

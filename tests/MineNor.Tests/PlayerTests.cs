@@ -104,6 +104,8 @@ namespace MineNor.Tests
             Open(form, Path.Combine(folder, "other.wav"));
             Assert.Contains("File not supported.", AppHost.Answer("OK"));
             Assert.Equal(shown, AppHost.Ui(() => form.label4.Text));
+            // The check lets the file go again, so that it can be rewritten.
+            File.Open(Path.Combine(folder, "other.wav"), FileMode.Open, FileAccess.Write, FileShare.ReadWrite).Dispose();
 
             Open(form, Path.Combine(folder, "stereo.wav"));
             AppHost.WaitUntil(() => AppHost.Ui(() => "stereo.wav" == form.label4.Text), "the recording to open");
