@@ -486,8 +486,8 @@ namespace MineNor
             // Byte offset of the chosen seek-bar step. Since the step size is a whole number of
             // bytes, the result is a frame boundary only if that size is a multiple of BlockAlign.
             FileBrowser.g_WFRReader.Position = s_Fo1Form1.trackBar1.Value * s_lSeekBarDuration;
-            // PLAY_Play replaces s_WFRdBReader, so the old reader is kept here and disposed
-            // afterwards.
+            // PLAY_Play disposes the reader it replaces; when playback does not restart, the old
+            // reader is disposed here.
             WaveFileReader oldDBReader = s_WFRdBReader;
 
             if (true == playing)    //再生中であったら再開
