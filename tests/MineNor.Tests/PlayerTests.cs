@@ -54,7 +54,7 @@ namespace MineNor.Tests
             string path = Path.Combine(folder, "take.wav");
             string capture = Path.Combine(folder, "capture.wav");
             string longer = Path.Combine(folder, "longer.wav");
-            TestWav.Write(path, 72000, 24);
+            TestWav.Write(path, 72000, 24, sampleRate: 44100);
             TestWav.Write(longer, 120000);
             AppHost.Ui(() => { StereoWidth.g_iAngle = 120; Gain.g_iGain = 0; Volume.g_flVol = 1; });
 
