@@ -661,22 +661,20 @@ namespace MineNor
 					if(!g_BoID_OK_Flg) {
 						return;
 					}
-					// Byte 4 is the function code after the F0, 52, channel and 00 prefix. The
-					// values match E_FUNCTION_TYPE: 0x00 RESPONDENCE, 0x11 VERSION_REPLY, 0x45
-					// PARAM_DATA_DUMP and 0x67 RECORDER_EDITOR_MESSAGE.
+					// Byte 4 is the function code after the F0, 52, channel and 00 prefix.
 					switch (aReceiveMessage[4]) {			//FUNCTIONコード
-						case 0x28:
+						case (byte)E_FUNCTION_TYPE.EDIT_BUFFER_DUMP:
 						break;
-						case 0x00:							//            動作応答
+						case (byte)E_FUNCTION_TYPE.RESPONDENCE:							//            動作応答
 					    	CON_RespondenceReceived (aReceiveMessage);
 						break;
-						case 0x11:							//            バージョン情報返信
+						case (byte)E_FUNCTION_TYPE.VERSION_REPLY:							//            バージョン情報返信
 					    	CON_VersionReceived (aReceiveMessage);
 						break;
-						case 0x45:
+						case (byte)E_FUNCTION_TYPE.PARAM_DATA_DUMP:
 							CON_ParameterReceived (aReceiveMessage);
 						break;
-						case 0x67:
+						case (byte)E_FUNCTION_TYPE.RECORDER_EDITOR_MESSAGE:
 							CON_EditorMessageReceived (aReceiveMessage);	// Recorder編集機能	
 						break;
 
@@ -686,8 +684,8 @@ namespace MineNor
 				} else if (s_bySYSEX_UNIVERSAL_ID == aReceiveMessage[1]) {
 					// This is a universal Identity Reply, which has sub-IDs 06 and 02. It is the
 					// only universal message the code handles.
-					if ((0x06 == aReceiveMessage[3])                     //                 汎用メッセージID
-						&& (0x02 == aReceiveMessage[4]) && null != s_ActReceiveIDReplyProc){
+					if (((byte)E_SYSEX_UNIVERSAL.FUNCTION_GENERALINFO == aReceiveMessage[3])                     //                 汎用メッセージID
+						&& ((byte)E_SYSEX_UNIVERSAL.GENERALINFO_REPLY == aReceiveMessage[4]) && null != s_ActReceiveIDReplyProc){
 						s_ActReceiveIDReplyProc(aReceiveMessage);
 					}
 				}
@@ -702,17 +700,17 @@ namespace MineNor
 			if (CON_Check_MidiOut()) {
 				Task.Run(() => {
 					byte[] NoticeAppStartData = new byte[] {//      F0		: Status Byte						  
-																    0xF0,
+																    s_bySYSEX_STATUS_BYTE,
 																	//      52		: Device ID :ZOOM																	 
-																	0x52,
+																	s_bySYSEX_ZOOM_ID,
 																	//      00		: Midi CH
-																	0x00,
+																	(byte)E_MIDI_CH.MIDI_CH1,
 																	//      00		: Function ID							  
 																	(byte)E_FUNCTION_TYPE.RESPONDENCE,
 																	//      52		: Sub Function ID
 																	(byte)E_FUNCTION_TYPE.START_PC_APP,
 																	//      F7		: EOX Byte				   				  
-																	0xF7};
+																	s_bySYSEX_END};
 					g_ODOutDevice.Send(new SysExMessage(NoticeAppStartData));
 				});
 			}
@@ -723,17 +721,17 @@ namespace MineNor
 			if (CON_Check_MidiOut()) {
 				Task.Run(() => {
 					byte[] NoticeAppStopData = new byte[] {//      F0		: Status Byte						  
-																    0xF0,
+																    s_bySYSEX_STATUS_BYTE,
 																	//      52		: Device ID :ZOOM																	 
-																	0x52,
+																	s_bySYSEX_ZOOM_ID,
 																	//      00		: Midi CH
-																	0x00,
+																	(byte)E_MIDI_CH.MIDI_CH1,
 																	//      00		: Function ID							  
 																	(byte)E_FUNCTION_TYPE.RESPONDENCE,
 																	//      53		: Sub Function ID
 																	(byte)E_FUNCTION_TYPE.STOP_PC_APP,
 																	//      F7		: EOX Byte				   				  
-																	0xF7};
+																	s_bySYSEX_END};
 					g_ODOutDevice.Send(new SysExMessage(NoticeAppStopData));
 				});
 			}
@@ -748,11 +746,11 @@ namespace MineNor
 
 				Task.Run(() => {
 					byte[] RequestVersionMain = new byte[] {//      F0		: Status Byte						  
-															0xF0,
+															s_bySYSEX_STATUS_BYTE,
 															//      52		: Device ID :ZOOM																	 
-															0x52,
+															s_bySYSEX_ZOOM_ID,
 															//      00		: Midi CH
-															0x00,
+															(byte)E_MIDI_CH.MIDI_CH1,
 															//      00		: Function ID							  
 															(byte)E_FUNCTION_TYPE.RESPONDENCE,
 															//      10		: Sub Function ID
@@ -760,7 +758,7 @@ namespace MineNor
 															//      01		: Main Program
 															(byte)E_VERSION_TYPE.MAIN,
 															//      F7		: EOX Byte				   				  
-															0xF7};
+															s_bySYSEX_END};
 					g_ODOutDevice.Send(new SysExMessage(RequestVersionMain));
 				});
 			}
@@ -775,11 +773,11 @@ namespace MineNor
 
 				Task.Run(() => {
 					byte[] RequestBatteryType = new byte[] {//      F0		: Status Byte						  
-																    0xF0,
+																    s_bySYSEX_STATUS_BYTE,
 																	//      52		: Device ID :ZOOM																	 
-																	0x52,
+																	s_bySYSEX_ZOOM_ID,
 																	//      00		: Midi CH
-																	0x00,
+																	(byte)E_MIDI_CH.MIDI_CH1,
 																	//      00		: Function ID							  
 																	(byte)E_FUNCTION_TYPE.RESPONDENCE,
 																	//      46		: Sub Function ID
@@ -787,7 +785,7 @@ namespace MineNor
 																	//      01		: Data Top Pos
 																	(byte)E_PARAM_TYPE.BATTERY_TYPE,
 																	//      F7		: EOX Byte				   				  
-																	0xF7};
+																	s_bySYSEX_END};
 					g_ODOutDevice.Send(new SysExMessage(RequestBatteryType));
 				});
 			}
@@ -802,11 +800,11 @@ namespace MineNor
 
 				Task.Run(() => {
 					byte[] RequestAutoPowerOff = new byte[] {//      F0		: Status Byte						  
-																    0xF0,
+																    s_bySYSEX_STATUS_BYTE,
 																	//      52		: Device ID :ZOOM																	 
-																	0x52,
+																	s_bySYSEX_ZOOM_ID,
 																	//      00		: Midi CH
-																	0x00,
+																	(byte)E_MIDI_CH.MIDI_CH1,
 																	//      00		: Function ID							  
 																	(byte)E_FUNCTION_TYPE.RESPONDENCE,
 																	//      46		: Sub Function ID
@@ -814,7 +812,7 @@ namespace MineNor
 																	//      02		: Data Top Pos
 																	(byte)E_PARAM_TYPE.AUTO_POWER_OFF,
 																	//      F7		: EOX Byte				   				  
-																	0xF7};
+																	s_bySYSEX_END};
 					g_ODOutDevice.Send(new SysExMessage(RequestAutoPowerOff));
 				});
 			}
@@ -830,11 +828,11 @@ namespace MineNor
 
 				Task.Run(() => {
 					byte[] RequestRemainTime = new byte[] {//      F0		: Status Byte						  
-																    0xF0,
+																    s_bySYSEX_STATUS_BYTE,
 																	//      52		: Device ID :ZOOM																	 
-																	0x52,
+																	s_bySYSEX_ZOOM_ID,
 																	//      00		: Midi CH
-																	0x00,
+																	(byte)E_MIDI_CH.MIDI_CH1,
 																	//      00		: Function ID							  
 																	(byte)E_FUNCTION_TYPE.RESPONDENCE,
 																	//      67		: Sub Function ID
@@ -842,7 +840,7 @@ namespace MineNor
 																	//      01		: Data
 																	(byte)E_RECORDER_EDITOR_MESSAGE_TYPE.SD_CARD_REMAIN_TIME_REQUEST,
 																	//      F7		: EOX Byte				   				  
-																	0xF7};
+																	s_bySYSEX_END};
 					g_ODOutDevice.Send(new SysExMessage(RequestRemainTime));
 				});
 			}
@@ -880,11 +878,11 @@ namespace MineNor
 
 				Task.Run(() => {
 					byte[] RequestFunction = new byte[] {//      F0		: Status Byte
-																    0xF0,
+																    s_bySYSEX_STATUS_BYTE,
 																	//      52		: Device ID
-																	0x52,
+																	s_bySYSEX_ZOOM_ID,
 																	//      00		: Midi CH
-																	0x00,
+																	(byte)E_MIDI_CH.MIDI_CH1,
 																	//      00		: Function ID
 																	(byte)E_FUNCTION_TYPE.RESPONDENCE,
 																	//      67		: Sub Function ID
@@ -892,7 +890,7 @@ namespace MineNor
 																	//      XX		: Data
 																	(byte)message_type,
 																	//      F7		: EOX Byte
-																	0xF7};
+																	s_bySYSEX_END};
 					g_ODOutDevice.Send(new SysExMessage(RequestFunction));
 				});
 			}
@@ -970,17 +968,17 @@ namespace MineNor
 			if (CON_Check_MidiOut()) {
 				byte[] midiId = new byte[] {
 											//      F0		: Status Byte						  
-												0xF0,
+												s_bySYSEX_STATUS_BYTE,
 											//      7E		: Device ID :Universal
-												0x7E,
+												s_bySYSEX_UNIVERSAL_ID,
 											//      00		: Midi CH
-												0x00,
+												(byte)E_MIDI_CH.MIDI_CH1,
 											//      06		: Sub ID  
-												0x06,
+												(byte)E_SYSEX_UNIVERSAL.FUNCTION_GENERALINFO,
 											//      01		: Inquiry Message
-												0x01,
+												(byte)E_SYSEX_UNIVERSAL.GENERALINFO_REQUEST,
 											//      F7		: EOX Byte				   				  
-												0xF7};
+												s_bySYSEX_END};
 				// The handler is stored before sending, so a reply that arrives quickly still
 				// finds it.
 				s_ActReceiveIDReplyProc = receiveCompleteProc;
@@ -1203,11 +1201,11 @@ namespace MineNor
 				Task.Run(() => {
 					byte[] ParameterSendData = new byte[] {
 													//      F0		: Status Byte						  
-														0xF0,
+														s_bySYSEX_STATUS_BYTE,
 													//      52		: Device ID :ZOOM																	 
-														0x52,
+														s_bySYSEX_ZOOM_ID,
 													//      00		: Midi CH
-														0x00,
+														(byte)E_MIDI_CH.MIDI_CH1,
 													//      00		: Function ID							  
 														(byte)E_FUNCTION_TYPE.RESPONDENCE,
 													//      31		: Sub Function ID
@@ -1217,7 +1215,7 @@ namespace MineNor
 													//      XX		: Parameter							  
 														val,
 													//      F7		: EOX Byte				   				  
-														0xF7 };
+														s_bySYSEX_END };
 					g_ODOutDevice.Send(new SysExMessage(ParameterSendData));
 				});
 			}
@@ -1238,11 +1236,11 @@ namespace MineNor
 				Task.Run(() => {
 					byte[] FunctionData = new byte[] {
 														//      F0		: Status Byte						  
-															0xF0,
+															s_bySYSEX_STATUS_BYTE,
 														//      52		: Device ID :ZOOM																	 
-															0x52,
+															s_bySYSEX_ZOOM_ID,
 														//      00		: Midi CH
-															0x00,
+															(byte)E_MIDI_CH.MIDI_CH1,
 														//      00		: Function ID							  
 															(byte)E_FUNCTION_TYPE.RESPONDENCE,
 														//      31		: Sub Function ID
@@ -1250,9 +1248,9 @@ namespace MineNor
 														//      00		: Date Time
 															(byte)E_PARAM_TYPE.DATE_TIME,
 														//      xx xx xx xx xx xx xx : Year(2), Month, Date, Hour, Minute, Sec.
-															0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
+															(byte)E_MIDI_CH.MIDI_CH1, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
 														//      F7		: EOX Byte				   				  
-															0xF7};
+															s_bySYSEX_END};
 					// The year is split into century and year-in-century so that each fits in 7
 					// bits. For example, 2024 is sent as 20, 24.
 					FunctionData[06] = (byte)(date_time.Year / 100);
