@@ -109,9 +109,9 @@ namespace MineNor
             //
             // ゲイン係数を作成する。
             //
-            double s_dApplyGain = Math.Pow(10.0, (double)param.g_curGain / 20.0);
+            double s_dApplyGain = Math.Pow(10.0, param.g_curGain / 20.0);
             // Converts dB to linear gain. For example, 0 dB gives 1.0 and 6 dB gives about 1.995.
-            double s_dBeforeGain = Math.Pow(10.0, (double)param.g_prevGain / 20.0);
+            double s_dBeforeGain = Math.Pow(10.0, param.g_prevGain / 20.0);
             //
             // サンプル数に対応してSTWを作成する。
             //
@@ -139,7 +139,7 @@ namespace MineNor
             for (int s_iIndex = 0; s_iIndex < ((s_flSamplesL.Length + 1) / 2); s_iIndex++)
             {
                 // Same half-block ramp as the gain, applied to output volume.
-                s_dOuts[s_iIndex] = param.g_prevOutputVolume + (s_iIndex * (param.g_curOutputVolume - param.g_prevOutputVolume) / (s_flSamplesL.Length / 2)); ;
+                s_dOuts[s_iIndex] = param.g_prevOutputVolume + (s_iIndex * (param.g_curOutputVolume - param.g_prevOutputVolume) / (s_flSamplesL.Length / 2));
                 s_dOuts[s_iIndex + (s_flSamplesL.Length / 2)] = param.g_curOutputVolume;
             }
             //
@@ -229,8 +229,8 @@ namespace MineNor
             // refs are overwritten. For example, M 0.5, S 0.2 at index 120 gives 0.7 and 0.3.
             float s_flM = s_flSampleM;
             float s_flS = s_flSampleS;
-            s_flSampleM = (float)(s_flM + (s_flS * s_flSideLevelCoe[s_angle]));
-            s_flSampleS = (float)(s_flM - (s_flS * s_flSideLevelCoe[s_angle]));
+            s_flSampleM = s_flM + (s_flS * s_flSideLevelCoe[s_angle]);
+            s_flSampleS = s_flM - (s_flS * s_flSideLevelCoe[s_angle]);
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace MineNor
         {
             // Uses the global StereoWidth.g_iAngle instead of a parameter. The result depends on
             // that field's current value and range.
-            return    (float)(s_flSampleL + (s_iSign * (s_flSampleR * s_flSideLevelCoe[StereoWidth.g_iAngle])));
+            return    s_flSampleL + (s_iSign * (s_flSampleR * s_flSideLevelCoe[StereoWidth.g_iAngle]));
         }
 
         /// <summary>

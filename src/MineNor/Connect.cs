@@ -474,7 +474,7 @@ namespace MineNor
 			if(E_CONNECT_STATE.CONNECTED == connect_state) {
 				if (!s_BoConnected) {
 					old_image = Form1.g_Fo1Form1.pictureBox8.Image;
-					Form1.g_Fo1Form1.pictureBox8.Image = (System.Drawing.Image)MineNor.Properties.Resources.M3_angle;
+					Form1.g_Fo1Form1.pictureBox8.Image = MineNor.Properties.Resources.M3_angle;
 					Form1.g_Fo1Form1.label31.Text = "Connected";
 					CON_AllComboBoxEnable (true);
 				}
@@ -482,7 +482,7 @@ namespace MineNor
 				if (s_BoConnected) {
 		    		old_image = Form1.g_Fo1Form1.pictureBox8.Image;
 					Form1.g_Fo1Form1.pictureBox8.Image 
-						= (System.Drawing.Image)Common.COM_AdjustPictureBoxBrightness (MineNor.Properties.Resources.M3_angle, s_flDisconnectedBrightnessDelta);
+						= Common.COM_AdjustPictureBoxBrightness (MineNor.Properties.Resources.M3_angle, s_flDisconnectedBrightnessDelta);
 					Form1.g_Fo1Form1.label36.Text = "";
 					Form1.g_Fo1Form1.label31.Text = "Disconnected";
 		    		CON_AllComboBoxEnable (false);
@@ -509,9 +509,9 @@ namespace MineNor
 			if(!reset_string) {
 				// When the flag is not 1, or when reset_string is set, the placeholders stay and
 				// data is never read. Callers may then pass null only when reset_string is true.
-				if(0x01 == (byte)data [6]) { // SDカードを挿入している
+				if(0x01 == data [6]) { // SDカードを挿入している
 					s_StrSd_Remain_Time = string.Format ("{0:D2}:{1:D2}:{2:D2}", data [7], data [8], data [9]);
-					s_ullSDCard_Size  = (ulong)0x00000000 + data [nData_Index++];
+					s_ullSDCard_Size  = data [nData_Index++];
 					// Each following byte is shifted 7 more bits. The tenth byte lands at bit 63,
 					// so only its lowest bit survives in a ulong.
 					s_ullSDCard_Size += (ulong)data [nData_Index++] << 7;
@@ -524,7 +524,7 @@ namespace MineNor
 					s_ullSDCard_Size += (ulong)data [nData_Index++] << 56;
 					s_ullSDCard_Size += (ulong)data [nData_Index++] << 63;
 
-					s_ullStorage_Size  = (ulong)0x00000000 + data [nData_Index++];
+					s_ullStorage_Size  = data [nData_Index++];
 					s_ullStorage_Size += (ulong)data [nData_Index++] << 7;
 					s_ullStorage_Size += (ulong)data [nData_Index++] << 14;
 					s_ullStorage_Size += (ulong)data [nData_Index++] << 21;
@@ -1076,7 +1076,7 @@ namespace MineNor
 		/// </summary>
 		static void CON_ParameterReceived (byte[] data)
 		{
-		    int nParameter = (int)data[6];
+		    int nParameter = data[6];
 		
 		    switch (data [5]) {
 		    	case (byte)E_PARAM_TYPE.BATTERY_TYPE:

@@ -279,9 +279,7 @@ namespace MineNor
                     s_iSeekBarSeconds = (int)(s_lSeekBarPosition / FileBrowser.g_WFRReader.WaveFormat.AverageBytesPerSecond);
 
                     //表示内容更新
-                    TimeSpan s_TimeSpan;
-                    s_TimeSpan = new TimeSpan(0, 0, s_iSeekBarSeconds);
-                    s_TSSeekBarSeconds = s_TimeSpan;
+                    s_TSSeekBarSeconds = new TimeSpan(0, 0, s_iSeekBarSeconds);
 
                     //画面表示更新
                     if (s_Fo1Form1.label2.Text != s_TSSeekBarSeconds.ToString(@"hh\:mm\:ss")    //更新表示内容が変わった
@@ -299,7 +297,7 @@ namespace MineNor
                             {
                                 // Changes to a fraction before scaling to the bar range. Long
                                 // integer maths here would truncate to 0.
-                                s_Fo1Form1.trackBar1.Value = (int)((float)s_lSeekBarPosition / (float)FileBrowser.g_WFRReader.Length
+                                s_Fo1Form1.trackBar1.Value = (int)((float)s_lSeekBarPosition / FileBrowser.g_WFRReader.Length
                                     * s_Fo1Form1.trackBar1.Maximum);
                             }
 
@@ -587,13 +585,11 @@ namespace MineNor
             // Uses the bar fraction times total seconds, not the byte position, because playback
             // is paused and GetPosition() does not apply.
             s_iSeekBarSeconds
-                = (int)(((float)s_Fo1Form1.trackBar1.Value / (float)s_Fo1Form1.trackBar1.Maximum)     //シークバー位置は全体の何割を再生しているか
+                = (int)(((float)s_Fo1Form1.trackBar1.Value / s_Fo1Form1.trackBar1.Maximum)     //シークバー位置は全体の何割を再生しているか
                                                                                             * FileBrowser.g_WFRReader.TotalTime.TotalSeconds);
 
             //表示内容更新
-            TimeSpan s_TimeSpan;
-            s_TimeSpan = new TimeSpan(0, 0, s_iSeekBarSeconds);
-            TimeSpan s_TSSeekBarSeconds = s_TimeSpan;
+            TimeSpan s_TSSeekBarSeconds = new TimeSpan(0, 0, s_iSeekBarSeconds);
             s_Fo1Form1.Invoke(new Action(() =>
                             {
                                 //画面更新

@@ -41,7 +41,7 @@ namespace MineNor
                 // The track is a 150° arc going counter-clockwise from the top (270°). Its center
                 // is s_ir plus the margin in from the right edge, centered vertically.
                 e.Graphics.DrawArc(p,
-                                    (int)(s_ix - s_iMargin - s_ir),
+                                    s_ix - s_iMargin - s_ir,
                                     (s_iy - (2 * s_ir)) / 2,
                                     2 * s_ir,
                                     2 * s_ir,
@@ -67,7 +67,7 @@ namespace MineNor
                             // Draws only when the angle is not zero, because a zero sweep draws
                             // nothing useful.
                             e.Graphics.DrawArc(p2,    //左上x,y,幅,高さ,初期角度,角度
-                                                    (int)(s_ix - s_iMargin - s_ir),
+                                                    s_ix - s_iMargin - s_ir,
                                                     (s_iy - (2 * s_ir)) / 2,
                                                     2 * s_ir,
                                                     2 * s_ir,
@@ -78,7 +78,7 @@ namespace MineNor
                         // A one-degree arc with a RoundAnchor cap draws the knob at the current
                         // angle.
                         e.Graphics.DrawArc(p,
-                                            (int)(s_ix - s_iMargin - s_ir),
+                                            s_ix - s_iMargin - s_ir,
                                             (s_iy - (2 * s_ir)) / 2,
                                             2 * s_ir,
                                             2 * s_ir,

@@ -35,7 +35,7 @@ namespace MineNor
         {
             //固定設定項目
             //描画変数行わないとなんかうまくいかんかった 笑
-            int iVolVal = (int)((float)g_flVol * (s_ix - (s_iMargin * 2)));    //ボリュームが１の時のマージンを含んだ長さを最大長とする
+            int iVolVal = (int)(g_flVol * (s_ix - (s_iMargin * 2)));    //ボリュームが１の時のマージンを含んだ長さを最大長とする
 
             //アンチエイリアス有効
             e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
@@ -95,7 +95,7 @@ namespace MineNor
                 }
 
                 ////イラスト内余白を除いた実際の吹き出し領域の長さで割ってボリューム係数を求める
-                g_flVol = (float)(ix - s_iMargin) / (float)(s_Fo1Form1.pictureBox2.ClientSize.Width - (s_iMargin * 2));
+                g_flVol = (float)(ix - s_iMargin) / (s_Fo1Form1.pictureBox2.ClientSize.Width - (s_iMargin * 2));
 
                 //通常音量の0か0以上で一気に表示画像切り替わる位置を作る
                 VOL_ChangeSpeakerMark(s_Fo1Form1);
