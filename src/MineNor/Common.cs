@@ -28,7 +28,9 @@ namespace MineNor
         public static readonly string g_StrPC_App_Version = "1.0.0.33";
 
         /// <summary>
-        /// Sign of the side signal for each channel in COM_SetCvtMSSample (left = M + S, right = M - S).
+        /// Signs of the side signal that PLAY_CalcdB passes to COM_SetCvtMSSample: RCH for a frame's
+        /// first sample and LCH for its second, so the meters agree with COM_MSDecode (left = M + S,
+        /// right = M - S).
         /// </summary>
         public static class LRCH
         {

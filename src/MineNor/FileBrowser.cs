@@ -128,7 +128,7 @@ namespace MineNor
                 {
                     if (!Directory.Exists(g_StDirecotryPath))
                     {
-                        g_StDirecotryPath = @Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+                        g_StDirecotryPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
                         DirectoryInfo directoryInfo = new DirectoryInfo(g_StDirecotryPath);
                         s_Fo1Form1.textBox1.Text = directoryInfo.Name;
                     }
@@ -314,7 +314,7 @@ namespace MineNor
             else
             {
                 targetKey?.Dispose();
-                g_StDirecotryPath = @Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+                g_StDirecotryPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             }
             FB_ChangeFileList(s_Fo1Form1, g_StDirecotryPath);
             DirectoryInfo directoryInfo = new DirectoryInfo(g_StDirecotryPath);
