@@ -28,9 +28,8 @@ namespace MineNor
         public static readonly string g_StrPC_App_Version = "1.0.0.33";
 
         /// <summary>
-        /// Signs of the side signal that PLAY_CalcdB passes to COM_SetCvtMSSample: RCH for a frame's
-        /// first sample and LCH for its second, so the meters agree with COM_MSDecode (left = M + S,
-        /// right = M - S).
+        /// Signs of the side signal that PLAY_CalcdB and COM_MSDecode pass to COM_SetCvtMSSample: RCH
+        /// for a frame's first sample and LCH for its second (left = M + S, right = M - S).
         /// </summary>
         public static class LRCH
         {
@@ -266,8 +265,8 @@ namespace MineNor
                 // Keeps the original left value, because the left sample is overwritten before the
                 // right one is computed from it.
                 float s_flTmpSampleL = s_flSamplesL[s_iIndex];
-                COM_SetCvtMSSample(s_iBitsPerSample, ref s_flSamplesL[s_iIndex], s_flTmpSampleL, s_flSamplesR[s_iIndex], (1));
-                COM_SetCvtMSSample(s_iBitsPerSample, ref s_flSamplesR[s_iIndex], s_flTmpSampleL, s_flSamplesR[s_iIndex], (-1));
+                COM_SetCvtMSSample(s_iBitsPerSample, ref s_flSamplesL[s_iIndex], s_flTmpSampleL, s_flSamplesR[s_iIndex], LRCH.RCH);
+                COM_SetCvtMSSample(s_iBitsPerSample, ref s_flSamplesR[s_iIndex], s_flTmpSampleL, s_flSamplesR[s_iIndex], LRCH.LCH);
             }
         }
 
