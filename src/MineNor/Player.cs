@@ -270,10 +270,7 @@ namespace MineNor
             {
                 try
                 {
-                    // GetPosition() counts output bytes since this WaveOut last started, so the
-                    // position of the last seek or resume is added to it. The output is 32-bit
-                    // float, so its frames are scaled to the file's BlockAlign.
-                    s_lSeekBarPosition = s_lAftSeekPosition + g_IWwaveOut.GetPosition() / s_BWPBufWavProvider.WaveFormat.BlockAlign * FileBrowser.g_WFRReader.BlockAlign;             //シーク位置 = シーク直後位置 + 再生開始からの時間
+                    s_lSeekBarPosition = PLAY_GetPlayedPosition();             //シーク位置 = シーク直後位置 + 再生開始からの時間
                     // Integer seconds from bytes, e.g. 1,536,000 bytes at 192,000 bytes/s gives 8
                     // s.
                     s_iSeekBarSeconds = (int)(s_lSeekBarPosition / FileBrowser.g_WFRReader.WaveFormat.AverageBytesPerSecond);
@@ -388,8 +385,18 @@ namespace MineNor
             }
 
             // Saves the final position so PLAY_Resume can use it as the new base.
-            s_lSeekBarPosition = s_lAftSeekPosition + g_IWwaveOut.GetPosition() / s_BWPBufWavProvider.WaveFormat.BlockAlign * FileBrowser.g_WFRReader.BlockAlign;
+            s_lSeekBarPosition = PLAY_GetPlayedPosition();
             s_iSeekBarSeconds = (int)(s_lSeekBarPosition / FileBrowser.g_WFRReader.WaveFormat.AverageBytesPerSecond);
+        }
+
+        /// <summary>
+        /// GetPosition() counts output bytes since this WaveOut last started, so the position of
+        /// the last seek or resume is added to it. The output is 32-bit float, so its frames are
+        /// scaled to the file's BlockAlign.
+        /// </summary>
+        private static long PLAY_GetPlayedPosition()
+        {
+            return s_lAftSeekPosition + g_IWwaveOut.GetPosition() / s_BWPBufWavProvider.WaveFormat.BlockAlign * FileBrowser.g_WFRReader.BlockAlign;
         }
 
         /// <summary>
