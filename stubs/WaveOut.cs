@@ -72,13 +72,14 @@ namespace NAudio.Wave
 
         /// <summary>
         /// Plays at the real-time rate: as a sound card with two buffers of half the latency each, it
-        /// takes a buffer's worth from the provider whenever one of the two has been played.
+        /// takes a buffer's worth from the provider whenever one of the two has been played. A buffer
+        /// is rounded up to a whole frame, so the two together take no less than the latency.
         /// </summary>
         private void WO_Run(int iRun)
         {
             WaveFormat waveFormat = m_IWPProvider.WaveFormat;
             int iBufferBytes = waveFormat.AverageBytesPerSecond * DesiredLatency / s_iNumberOfBuffers / 1000;
-            iBufferBytes -= iBufferBytes % waveFormat.BlockAlign;
+            iBufferBytes += (waveFormat.BlockAlign - iBufferBytes % waveFormat.BlockAlign) % waveFormat.BlockAlign;
             long lStart = Interlocked.Read(ref m_lPosition);
             long lQueued = 0;
             Stopwatch stopwatch = Stopwatch.StartNew();
@@ -88,7 +89,7 @@ namespace NAudio.Wave
                 long lPlayed = (long)(stopwatch.Elapsed.TotalSeconds * waveFormat.AverageBytesPerSecond);
                 lPlayed = Math.Min(lPlayed - (lPlayed % waveFormat.BlockAlign), lQueued);
                 Interlocked.Exchange(ref m_lPosition, lStart + lPlayed);
-                while (lQueued < lPlayed + (s_iNumberOfBuffers * iBufferBytes))
+                while (lQueued - lPlayed <= (s_iNumberOfBuffers - 1) * iBufferBytes)
                 {
                     byte[] byBuffer = new byte[iBufferBytes];
                     int iRead = m_IWPProvider.Read(byBuffer, 0, byBuffer.Length);

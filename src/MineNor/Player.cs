@@ -15,7 +15,7 @@ namespace MineNor
         private static int s_iBufferMilliSeconds = 50;                  //バッファリング用バイト分割単位[ms]
         private static int s_iBufferSleepMilliSeconds = 10;             //スリープ時間[ms]
         private static int s_iBufferDuration = 150;                     //バッファデュレーション[ms]
-        private static int s_iLowestBufferMilliSeconds = 100;           //最低限バッファ残量[ms]
+        private static int s_iLowestBufferMilliSeconds = 110;           //最低限バッファ残量[ms]
         private static int s_iDesiredLatency = 150;                     //オーディオ出力遅延時間[ms]
         private static int s_iPLAY_PlayingControlDuration = 16;        //シーク位置表示更新間隔[ms]  0[ms]にするとCPU100%になる
         private static int s_iSeekBarSeconds = 0;                       //シーク情報格納[seconds]
@@ -211,7 +211,7 @@ namespace MineNor
                     && !s_BoBufferingCancel)    //キャンセルされたら終了
             {
 
-                // Refills only when less than 100 ms remains in the 150 ms buffer, which leaves
+                // Refills only when less than 110 ms remains in the 150 ms buffer, which leaves
                 // room for one more 50 ms block without overflow.
                 if (s_BWPBufWavProvider.BufferedDuration.TotalMilliseconds < s_iLowestBufferMilliSeconds)
                 {
