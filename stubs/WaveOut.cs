@@ -78,8 +78,7 @@ namespace NAudio.Wave
         private void WO_Run(int iRun)
         {
             WaveFormat waveFormat = m_IWPProvider.WaveFormat;
-            int iBufferBytes = waveFormat.AverageBytesPerSecond * DesiredLatency / s_iNumberOfBuffers / 1000;
-            iBufferBytes += (waveFormat.BlockAlign - iBufferBytes % waveFormat.BlockAlign) % waveFormat.BlockAlign;
+            int iBufferBytes = waveFormat.ConvertLatencyToByteSize(DesiredLatency / s_iNumberOfBuffers);
             long lStart = Interlocked.Read(ref m_lPosition);
             long lQueued = 0;
             Stopwatch stopwatch = Stopwatch.StartNew();
