@@ -1248,7 +1248,7 @@ namespace MineNor
 														//      00		: Date Time
 															(byte)E_PARAM_TYPE.DATE_TIME,
 														//      xx xx xx xx xx xx xx : Year(2), Month, Date, Hour, Minute, Sec.
-															(byte)E_MIDI_CH.MIDI_CH1, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
+															0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00,
 														//      F7		: EOX Byte				   				  
 															s_bySYSEX_END};
 					// The year is split into century and year-in-century so that each fits in 7
