@@ -25,9 +25,14 @@ namespace NAudio.Wave
 
         public PlaybackState PlaybackState { get; private set; } = PlaybackState.Stopped;
 
+        /// <summary>
+        /// Opening a sound card is not instant. Init takes one tick for it, and the player's buffering
+        /// task, which PLAY_Play starts before it makes the output, fills the provider in the meantime.
+        /// </summary>
         public void Init(IWaveProvider waveProvider)
         {
             m_IWPProvider = waveProvider;
+            Thread.Sleep(s_iTickMilliSeconds);
         }
 
         public void Play()
